@@ -51,7 +51,7 @@ namespace IXVEVO.Vision.Utils.MgrFile
                                         FileAttributes flagsAndAttributes,
                                         nint templateFile)
         {
-            LogOut.Dbg3((0x5 + Code), "Entering FileManagement");
+            LogOut.Dbg3(Code + 0x5, "Entering FileManagement");
 
             SafeFileHandle retHandle;
 
@@ -78,14 +78,14 @@ namespace IXVEVO.Vision.Utils.MgrFile
             {
                 // Error code is Code + 0x15, 24021 for Code 24000; the other catch blocks use
                 // 24022 to 24024, so each failure site logs a distinct number.
-                LogOut.Error((0x8 + Code + 0xD), string.Format("ThrowExceptionForHR; COMException:{0}", ex.Message));
+                LogOut.Error(Code + 0x15, string.Format("ThrowExceptionForHR; COMException:{0}", ex.Message));
                 // Callers must check for null; a failed open never returns the invalid handle
                 // itself.
                 retHandle = null;
             }
             catch (Exception ex)
             {
-                LogOut.Error((0x8 + Code + 0xE), string.Format("Unknown Exception:{0}", ex.Message));
+                LogOut.Error(Code + 0x16, string.Format("Unknown Exception:{0}", ex.Message));
                 retHandle = null;
             }
 
@@ -94,7 +94,7 @@ namespace IXVEVO.Vision.Utils.MgrFile
 
         public static bool DCloseHandle(nint handle)
         {
-            LogOut.Dbg3((0x5 + Code), "Entering DCloseHandle");
+            LogOut.Dbg3(Code + 0x5, "Entering DCloseHandle");
 
             // Stays false when CloseHandle throws or fails, so any failure path returns false.
             bool retVal = false;
@@ -112,11 +112,11 @@ namespace IXVEVO.Vision.Utils.MgrFile
             }
             catch (COMException ex)
             {
-                LogOut.Error((0x8 + Code + 0xF), string.Format("ThrowExceptionForHR; COMException:{0}", ex.Message));
+                LogOut.Error(Code + 0x17, string.Format("ThrowExceptionForHR; COMException:{0}", ex.Message));
             }
             catch (Exception ex)
             {
-                LogOut.Error((0x8 + Code + 0x10), string.Format("Unknown Exception:{0}", ex.Message));
+                LogOut.Error(Code + 0x18, string.Format("Unknown Exception:{0}", ex.Message));
             }
 
             return retVal;
